@@ -1,0 +1,6 @@
+public enum AlertType
+{
+    Info,
+    Warning,
+    Error
+}

@@ -1,0 +1,9 @@
+public enum InputButton
+{
+    Sprint,
+    SprintToggle,
+    DashToMoveDirection,
+    DashToLookDirection,
+    Attack,
+    WeaponPickup
+}

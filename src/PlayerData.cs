@@ -1,0 +1,6 @@
+using Fusion;
+
+public struct PlayerData : INetworkStruct
+{
+    public NetworkString<_32> Username;
+}

@@ -1,0 +1,7 @@
+using Fusion;
+
+public struct PlayerState : INetworkStruct
+{
+    public NetworkBool IsAuthenticated;
+    public NetworkBool IsPVP;
+}

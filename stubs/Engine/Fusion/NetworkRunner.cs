@@ -1,0 +1,292 @@
+// Stand-in for Photon Fusion's NetworkRunner, one peer a process: Server, Host and AutoHostOrClient
+// open the session here; after the start it loads the scene, registers the scene's network objects
+// and simulation behaviours, raises the joins, and each frame runs BeforeUpdate, one 60 Hz tick
+// (OnInput, FixedUpdateNetwork, the physics step) and, after Update, Render.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Fusion
+{
+    public class NetworkRunner : Behaviour
+    {
+        private static readonly Dictionary<string, NetworkRunner> OpenSessions = new Dictionary<string, NetworkRunner>();
+
+        private readonly List<INetworkRunnerCallbacks> _callbacks = new List<INetworkRunnerCallbacks>();
+        private readonly List<PlayerRef> _players = new List<PlayerRef>();
+        private readonly List<PlayerRef> _pendingJoins = new List<PlayerRef>();
+        private readonly Dictionary<PlayerRef, byte[]> _tokens = new Dictionary<PlayerRef, byte[]>();
+        private readonly Dictionary<PlayerRef, object> _inputs = new Dictionary<PlayerRef, object>();
+        private StartGameArgs _args;
+        private int _nextPlayerId = 1;
+        private bool _sceneRequested;
+        private bool _sceneReady;
+
+        public delegate void OnBeforeSpawned(NetworkRunner runner, NetworkObject obj);
+
+        public bool ProvideInput { get; set; }
+        public bool IsRunning { get; private set; }
+        public bool IsServer { get; private set; }
+        public GameMode GameMode { get; private set; }
+        public string SessionName => _args?.SessionName;
+        public PlayerRef LocalPlayer { get; private set; }
+        public IEnumerable<PlayerRef> ActivePlayers => _players.ToArray();
+        public Tick Tick { get; private set; }
+        public float DeltaTime => Time.FrameLength;
+
+        /// <summary>
+        /// Client fails with GameNotFound when no session of the name is open; the other modes
+        /// open it. The scene loads and the players join on later frames.
+        /// </summary>
+        public Task<StartGameResult> StartGame(StartGameArgs args)
+        {
+            bool open = OpenSessions.TryGetValue(args.SessionName ?? string.Empty, out NetworkRunner session) && session != null && session.IsRunning;
+            if (args.GameMode == GameMode.Client || open)
+                return Task.FromResult(new StartGameResult { Ok = false, ShutdownReason = open ? ShutdownReason.GameIsFull : ShutdownReason.GameNotFound });
+
+            _args = args;
+            GameMode = args.GameMode == GameMode.AutoHostOrClient ? GameMode.Host : args.GameMode;
+            IsServer = true;
+            IsRunning = true;
+            OpenSessions[args.SessionName ?? string.Empty] = this;
+            if (GameMode != GameMode.Server)
+            {
+                LocalPlayer = new PlayerRef(_nextPlayerId++);
+                _tokens[LocalPlayer] = args.ConnectionToken;
+                _pendingJoins.Add(LocalPlayer);
+            }
+            _sceneReady = !args.Scene.HasValue;
+            EngineLoop.EarlyUpdate += OnEarlyUpdate;
+            EngineLoop.AfterUpdate += OnAfterUpdate;
+            Debug.Log($"[Fusion] {GameMode} started session '{SessionName}'");
+            return Task.FromResult(new StartGameResult { Ok = true, ShutdownReason = ShutdownReason.Ok });
+        }
+
+        /// <summary>
+        /// Closes the session and raises OnShutdown; a runner that never started just completes.
+        /// </summary>
+        public Task Shutdown()
+        {
+            if (!IsRunning)
+                return Task.CompletedTask;
+            IsRunning = false;
+            EngineLoop.EarlyUpdate -= OnEarlyUpdate;
+            EngineLoop.AfterUpdate -= OnAfterUpdate;
+            OpenSessions.Remove(SessionName ?? string.Empty);
+            Debug.Log($"[Fusion] Session '{SessionName}' shut down");
+            Raise(c => c.OnShutdown(this, ShutdownReason.Ok));
+            _players.Clear();
+            return Task.CompletedTask;
+        }
+
+        private void OnDestroy()
+        {
+            Shutdown();
+        }
+
+        public void AddCallbacks(params INetworkRunnerCallbacks[] callbacks)
+        {
+            foreach (INetworkRunnerCallbacks callback in callbacks)
+            {
+                if (!_callbacks.Contains(callback))
+                    _callbacks.Add(callback);
+            }
+        }
+
+        public NetworkObject Spawn(NetworkPrefabRef prefabRef, Vector3? position = null, Quaternion? rotation = null, PlayerRef? inputAuthority = null, OnBeforeSpawned onBeforeSpawned = null)
+        {
+            return Spawn(prefabRef.Prefab, position, rotation, inputAuthority, onBeforeSpawned);
+        }
+
+        /// <summary>
+        /// Instantiates the prefab (its Awake runs), gives it its input authority, calls
+        /// onBeforeSpawned, then Spawned on its network behaviours. Only the state authority spawns.
+        /// </summary>
+        public NetworkObject Spawn(GameObject prefab, Vector3? position = null, Quaternion? rotation = null, PlayerRef? inputAuthority = null, OnBeforeSpawned onBeforeSpawned = null)
+        {
+            if (!IsRunning || !IsServer)
+            {
+                Debug.LogError("[Fusion] Only the state authority can spawn.");
+                return null;
+            }
+            GameObject go = Instantiate(prefab, position ?? Vector3.zero, rotation ?? Quaternion.identity);
+            var networkObject = go.GetComponent<NetworkObject>();
+            Attach(networkObject, inputAuthority ?? PlayerRef.None);
+            onBeforeSpawned?.Invoke(this, networkObject);
+            CallSpawned(networkObject);
+            return networkObject;
+        }
+
+        public void Despawn(NetworkObject networkObject)
+        {
+            if (networkObject == null || !networkObject.Spawned)
+                return;
+            foreach (NetworkBehaviour behaviour in InHierarchy<NetworkBehaviour>(networkObject.gameObject))
+                Guard(() => behaviour.Despawned(this, false));
+            networkObject.Spawned = false;
+            Destroy(networkObject.gameObject);
+        }
+
+        /// <summary>
+        /// Every object is simulated on this peer already.
+        /// </summary>
+        public void SetIsSimulated(NetworkObject networkObject, bool isSimulated)
+        {
+        }
+
+        /// <summary>
+        /// Round trip time in seconds; zero for this peer's own player.
+        /// </summary>
+        public double GetPlayerRtt(PlayerRef player) => 0;
+
+        public byte[] GetPlayerConnectionToken(PlayerRef player) => _tokens.TryGetValue(player, out byte[] token) ? token : null;
+
+        internal bool TryGetInput(PlayerRef player, out object data) => _inputs.TryGetValue(player, out data);
+
+        private void OnEarlyUpdate()
+        {
+            if (!_sceneReady)
+            {
+                if (!_sceneRequested)
+                {
+                    _sceneRequested = true;
+                    Raise(c => c.OnSceneLoadStart(this));
+                    _args.SceneManager.LoadScene(_args.Scene.Value);
+                    return;
+                }
+                RegisterScene();
+                _sceneReady = true;
+                Raise(c => c.OnSceneLoadDone(this));
+            }
+            foreach (PlayerRef player in _pendingJoins.ToArray())
+                Join(player);
+            _pendingJoins.Clear();
+
+            foreach (SimulationBehaviour behaviour in Behaviours())
+            {
+                if (behaviour is IBeforeUpdate beforeUpdate)
+                    Guard(beforeUpdate.BeforeUpdate);
+            }
+            Tick = new Tick { Raw = Tick.Raw + 1 };
+            if (ProvideInput && LocalPlayer.IsRealPlayer)
+            {
+                var input = new NetworkInput();
+                Raise(c => c.OnInput(this, input));
+                _inputs[LocalPlayer] = input.Data;
+            }
+            foreach (SimulationBehaviour behaviour in Behaviours())
+                Guard(behaviour.FixedUpdateNetwork);
+            Physics2D.Simulate(DeltaTime);
+        }
+
+        private void OnAfterUpdate()
+        {
+            if (!_sceneReady)
+                return;
+            foreach (SimulationBehaviour behaviour in Behaviours())
+                Guard(behaviour.Render);
+        }
+
+        private void RegisterScene()
+        {
+            var found = new List<NetworkObject>();
+            foreach (NetworkObject networkObject in FindObjectsByType<NetworkObject>(FindObjectsSortMode.None))
+            {
+                if (networkObject.Runner == null && networkObject != null)
+                {
+                    Attach(networkObject, PlayerRef.None);
+                    found.Add(networkObject);
+                }
+            }
+            foreach (SimulationBehaviour behaviour in FindObjectsByType<SimulationBehaviour>(FindObjectsSortMode.None))
+            {
+                if (behaviour.Runner == null)
+                    behaviour.Runner = this;
+            }
+            foreach (NetworkObject networkObject in found)
+                CallSpawned(networkObject);
+        }
+
+        /// <summary>
+        /// Callbacks first, then each IPlayerJoined behaviour.
+        /// </summary>
+        private void Join(PlayerRef player)
+        {
+            _players.Add(player);
+            Debug.Log($"[Fusion] Player {player.PlayerId} joined '{SessionName}'");
+            Raise(c => c.OnPlayerJoined(this, player));
+            foreach (SimulationBehaviour behaviour in Behaviours())
+            {
+                if (behaviour is IPlayerJoined joined)
+                    Guard(() => joined.PlayerJoined(player));
+            }
+        }
+
+        private void Attach(NetworkObject networkObject, PlayerRef inputAuthority)
+        {
+            networkObject.Runner = this;
+            networkObject.InputAuthority = inputAuthority;
+            networkObject.Spawned = true;
+            foreach (SimulationBehaviour behaviour in InHierarchy<SimulationBehaviour>(networkObject.gameObject))
+                behaviour.Runner = this;
+        }
+
+        private void CallSpawned(NetworkObject networkObject)
+        {
+            foreach (NetworkBehaviour behaviour in InHierarchy<NetworkBehaviour>(networkObject.gameObject))
+                Guard(behaviour.Spawned);
+        }
+
+        private List<SimulationBehaviour> Behaviours()
+        {
+            var list = new List<SimulationBehaviour>();
+            foreach (SimulationBehaviour behaviour in FindObjectsByType<SimulationBehaviour>(FindObjectsSortMode.None))
+            {
+                if (behaviour.Runner == this && behaviour.enabled)
+                    list.Add(behaviour);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The callbacks added, then the registered behaviours that implement them.
+        /// </summary>
+        private void Raise(Action<INetworkRunnerCallbacks> call)
+        {
+            var targets = new List<INetworkRunnerCallbacks>(_callbacks);
+            foreach (SimulationBehaviour behaviour in Behaviours())
+            {
+                if (behaviour is INetworkRunnerCallbacks callbacks && !targets.Contains(callbacks))
+                    targets.Add(callbacks);
+            }
+            foreach (INetworkRunnerCallbacks target in targets)
+                Guard(() => call(target));
+        }
+
+        private static List<T> InHierarchy<T>(GameObject root)
+        {
+            var list = new List<T>();
+            foreach (Component component in root.Components)
+            {
+                if (component is T match)
+                    list.Add(match);
+            }
+            foreach (Transform child in root.transform)
+                list.AddRange(InHierarchy<T>(child.gameObject));
+            return list;
+        }
+
+        private static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                Debug.LogException(ex);
+            }
+        }
+    }
+}

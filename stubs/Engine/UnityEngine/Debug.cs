@@ -1,0 +1,25 @@
+// Stand-in for Unity's UnityEngine.Debug: each call prints one line with its level.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        /// <summary>
+        /// Every logged line also goes here, so a host or a test can read what was logged.
+        /// </summary>
+        public static event Action<string, string> LogWritten;
+
+        public static void Log(object message) => Write("Log", message);
+        public static void LogWarning(object message) => Write("Warning", message);
+        public static void LogError(object message) => Write("Error", message);
+        public static void LogException(Exception exception) => Write("Exception", exception);
+
+        private static void Write(string level, object message)
+        {
+            string text = message?.ToString() ?? "null";
+            Console.WriteLine($"[{level}] {text}");
+            LogWritten?.Invoke(level, text);
+        }
+    }
+}
