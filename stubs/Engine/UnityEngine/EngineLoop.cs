@@ -47,6 +47,8 @@ namespace UnityEngine
         public static void Step()
         {
             SynchronizationContext.SetSynchronizationContext(Context);
+            // What the host did between frames belongs to the frame before.
+            DestroyPending();
             if (_requestedScene is int scene)
             {
                 _requestedScene = null;
@@ -78,6 +80,11 @@ namespace UnityEngine
                 if (behaviour.Started && !behaviour.IsDestroyed && behaviour.isActiveAndEnabled)
                     Send(behaviour, "LateUpdate");
             }
+            DestroyPending();
+        }
+
+        private static void DestroyPending()
+        {
             foreach (Object obj in PendingDestroy.ToArray())
                 DestroyNow(obj);
             PendingDestroy.Clear();
