@@ -92,6 +92,18 @@ internal sealed class Assets
         };
         data.entityStats = entityStats;
         var animator = prefab.AddComponent<Animator>();
+        // The swing switches the hitbox on early and off before it ends; the clip plays at the
+        // weapon's attack speed.
+        animator.AddClip(new AnimationClip
+        {
+            trigger = "Attack",
+            speedParameter = "AttackSpeed",
+            events =
+            {
+                new AnimationEvent { time = 0.2f, functionName = nameof(global::Weapon.EnableHitBox) },
+                new AnimationEvent { time = 0.8f, functionName = nameof(global::Weapon.DisableHitBox) }
+            }
+        });
         var weapon = prefab.AddComponent<Weapon>();
         weapon.WeaponData = data;
         GameObject hitbox = Make("Hitbox", prefab.transform);
@@ -112,7 +124,8 @@ internal sealed class Assets
     {
         GameObject prefab = GameObject.CreatePrefab(name);
         prefab.AddComponent<NetworkObject>();
-        prefab.AddComponent<Rigidbody2D>();
+        // Enemies stop drifting soon after their AI stops steering them.
+        prefab.AddComponent<Rigidbody2D>().linearDamping = isPlayer ? 0f : 5f;
         prefab.AddComponent<Animator>();
         var data = ScriptableObject.CreateInstance<EntityData>();
         data.name = name + "Data";

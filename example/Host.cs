@@ -57,7 +57,8 @@ public static class Host
                 GameObject target = FindActive(argument);
                 if (target == null)
                     return $"No active object named '{argument}'.";
-                EventSystem.Click(target);
+                // The mouse stays down for a few frames, as a person's click does.
+                EventSystem.Click(target, () => runFrames(5));
                 return string.Empty;
             case "press":
                 InputActions[argument].Press();
@@ -118,7 +119,10 @@ public static class Host
         foreach (TMP_InputField field in UnityEngine.Object.FindObjectsByType<TMP_InputField>(FindObjectsSortMode.None))
             screen.Append($"input {field.gameObject.name}: {field.text}\n");
         foreach (Button button in UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None))
-            screen.Append($"button {button.gameObject.name}\n");
+        {
+            float scale = button.transform.localScale.x;
+            screen.Append($"button {button.gameObject.name}").Append(Math.Abs(scale - 1f) > 0.005f ? $" (scale {scale:F2})\n" : "\n");
+        }
         foreach (Toggle toggle in UnityEngine.Object.FindObjectsByType<Toggle>(FindObjectsSortMode.None))
             screen.Append($"toggle {toggle.gameObject.name}: {(toggle.isOn ? "on" : "off")}\n");
         foreach (Entity entity in UnityEngine.Object.FindObjectsByType<Entity>(FindObjectsSortMode.None))
@@ -151,6 +155,11 @@ public static class Host
             weapon != null ? weapon.name : "none", state.lookDirection.x, state.lookDirection.y));
         if (flags.Length > 0)
             describe.Append(" [").Append(flags).Append(']');
+        var display = entity.GetComponentInChildren<EntityDisplay>();
+        if (display != null && display.HealthBar.gameObject.activeSelf)
+            describe.Append($" health-bar {display.HealthBar.value:F0}/{display.HealthBar.maxValue:F0}");
+        if (display != null && display.StaminaBar.gameObject.activeSelf)
+            describe.Append($" stamina-bar {display.StaminaBar.value:F0}/{display.StaminaBar.maxValue:F0}");
         if (player != null)
             describe.Append($" signed-in {(player.PlayerState.IsAuthenticated ? "yes" : "no")} pvp {(player.PlayerState.IsPVP ? "yes" : "no")}");
         if (enemy != null && enemy.StateMachine != null)

@@ -154,7 +154,11 @@ internal sealed class Scenes
         GameObject zone = Make("EnemyZone");
         zone.transform.position = new Vector3(0f, 30f, 0f);
         zone.AddComponent<EnemyZone>().Set("_patrolZoneSize", new Vector2(8f, 8f)).Set("_leashDistance", 6f);
-        Object.Instantiate(_assets.EnemyPrefab, new Vector3(-2f, 30f, 0f), Quaternion.identity).transform.SetParent(zone.transform);
-        Object.Instantiate(_assets.PassiveEnemyPrefab, new Vector3(2f, 30f, 0f), Quaternion.identity).transform.SetParent(zone.transform);
+        foreach (GameObject prefab in new[] { _assets.EnemyPrefab, _assets.PassiveEnemyPrefab })
+        {
+            GameObject enemy = Object.Instantiate(prefab, new Vector3(prefab == _assets.EnemyPrefab ? -2f : 2f, 30f, 0f), Quaternion.identity);
+            enemy.name = prefab.name;
+            enemy.transform.SetParent(zone.transform);
+        }
     }
 }

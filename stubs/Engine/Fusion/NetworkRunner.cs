@@ -125,6 +125,8 @@ namespace Fusion
             foreach (NetworkBehaviour behaviour in InHierarchy<NetworkBehaviour>(networkObject.gameObject))
                 Guard(() => behaviour.Despawned(this, false));
             networkObject.Spawned = false;
+            foreach (SimulationBehaviour behaviour in InHierarchy<SimulationBehaviour>(networkObject.gameObject))
+                behaviour.Runner = null;
             Destroy(networkObject.gameObject);
         }
 

@@ -45,9 +45,9 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// A mouse click on target: pointer enter, down, up and exit to its handlers, then a
-        /// Button's onClick or a Toggle's flip.
+        /// Button's onClick or a Toggle's flip; whileDown runs while the button is held.
         /// </summary>
-        public static void Click(GameObject target)
+        public static void Click(GameObject target, System.Action whileDown = null)
         {
             EventSystem system = current;
             if (system != null)
@@ -58,6 +58,7 @@ namespace UnityEngine.EventSystems
                 (c as IPointerEnterHandler)?.OnPointerEnter(data);
             foreach (Component c in handlers)
                 (c as IPointerDownHandler)?.OnPointerDown(data);
+            whileDown?.Invoke();
             foreach (Component c in handlers)
                 (c as IPointerUpHandler)?.OnPointerUp(data);
             foreach (Component c in handlers)

@@ -28,7 +28,10 @@ namespace UnityEngine
         public static void Simulate(float step)
         {
             foreach (Rigidbody2D body in Object.FindObjectsByType<Rigidbody2D>(FindObjectsSortMode.None))
+            {
+                body.linearVelocity *= 1f / (1f + step * body.linearDamping);
                 body.transform.position += (Vector3)(body.linearVelocity * step);
+            }
 
             List<Collider2D> colliders = Colliders();
             var touching = new HashSet<(Collider2D, Collider2D)>();
