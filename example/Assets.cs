@@ -43,7 +43,7 @@ internal sealed class Assets
         Library.WeaponPrefabs = new[]
         {
             Weapon("Sword", new Vector2(8f, 12f), 0.2f, 1.5f, 2f, 0.8f, 8f, Stats(5f, 100f, 100f)),
-            Weapon("Axe", new Vector2(14f, 20f), 0.1f, 2f, 1.25f, 1.2f, 12f, Stats(4f, 140f, 80f))
+            Weapon("Club", new Vector2(4f, 7f), 0.1f, 2f, 1.25f, 1.2f, 6f, Stats(4f, 50f, 80f))
         };
         Library.WeaponOnGroundPrefab = WeaponOnGround();
         Library.DamagePopupPrefab = DamagePopup();
@@ -144,6 +144,7 @@ internal sealed class Assets
         else
         {
             var enemy = prefab.AddComponent<Enemy>();
+            enemy.WeaponID = 1;
             enemy.IsAggressive = aggressive;
             enemy.DetectionRange = 6f;
             enemy.AttackRange = 1.5f;

@@ -113,8 +113,11 @@ public static class Host
         var screen = new StringBuilder($"== {SceneManager.ActiveSceneName} (frame {Time.frameCount}) ==\n");
         foreach (TMP_Text text in UnityEngine.Object.FindObjectsByType<TMP_Text>(FindObjectsSortMode.None))
         {
-            if (text.enabled && text.text.Length > 0)
-                screen.Append($"text {text.gameObject.name}: {text.text.Replace("\n", " / ")}\n");
+            if (!text.enabled || text.text.Length == 0)
+                continue;
+            var group = text.GetComponentInParent<CanvasGroup>();
+            string alpha = group != null && group.alpha < 1f ? $" (alpha {group.alpha:F2})" : string.Empty;
+            screen.Append($"text {text.gameObject.name}: {text.text.Replace("\n", " / ")}{alpha}\n");
         }
         foreach (TMP_InputField field in UnityEngine.Object.FindObjectsByType<TMP_InputField>(FindObjectsSortMode.None))
             screen.Append($"input {field.gameObject.name}: {field.text}\n");
@@ -127,6 +130,11 @@ public static class Host
             screen.Append($"toggle {toggle.gameObject.name}: {(toggle.isOn ? "on" : "off")}\n");
         foreach (Entity entity in UnityEngine.Object.FindObjectsByType<Entity>(FindObjectsSortMode.None))
             screen.Append(Describe(entity)).Append('\n');
+        foreach (WeaponOnGround dropped in UnityEngine.Object.FindObjectsByType<WeaponOnGround>(FindObjectsSortMode.None))
+        {
+            var droppedWeapon = Singleton<PrefabLibrary>.Instance?.GetWeaponPrefabById(dropped.NetworkedWeaponPrefabId);
+            screen.Append(string.Format(CultureInfo.InvariantCulture, "on the ground {0} at ({1:F2}, {2:F2})\n", droppedWeapon?.name, dropped.transform.position.x, dropped.transform.position.y));
+        }
         if (Camera.main != null)
             screen.Append(string.Format(CultureInfo.InvariantCulture, "camera at ({0:F2}, {1:F2})", Camera.main.transform.position.x, Camera.main.transform.position.y));
         return screen.ToString().TrimEnd('\n');
