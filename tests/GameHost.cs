@@ -61,3 +61,46 @@ internal static class GameHost
     public static GameObject Active(string name) => UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None)
         .Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
 }
+
+/// <summary>
+/// Reaching into the scene the way the jobs' tests need.
+/// </summary>
+internal static class Scene
+{
+    public static T Find<T>(System.Func<T, bool> match = null) where T : UnityEngine.Object
+        => UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault(match ?? (_ => true));
+
+    public static Enemy Enemy(bool aggressive) => Find<Enemy>(e => e.IsAggressive == aggressive && e.Object.IsValid);
+
+    /// <summary>
+    /// Stops an enemy's AI and puts it at a spot, so a test can hit it where it stands.
+    /// </summary>
+    public static Entity Dummy(Vector2 position)
+    {
+        Enemy enemy = Enemy(false);
+        enemy.enabled = false;
+        enemy.transform.position = position;
+        enemy.GetComponent<Rigidbody2D>().linearVelocity = Vector2.zero;
+        var entity = enemy.GetComponent<Entity>();
+        SetStats(entity, stats =>
+        {
+            stats.healthRegeneration = 0f;
+            return stats;
+        });
+        return entity;
+    }
+
+    public static void SetStats(Entity entity, System.Func<EntityData.NetworkStats, EntityData.NetworkStats> change)
+    {
+        entity.NetworkedStats = change(entity.NetworkedStats);
+    }
+
+    /// <summary>
+    /// The screen position of a world point for the Look action.
+    /// </summary>
+    public static string LookAt(Vector2 point)
+    {
+        Vector3 camera = Camera.main.transform.position;
+        return $"hold Look {960 + (point.x - camera.x) * 100f} {540 + (point.y - camera.y) * 100f}";
+    }
+}
