@@ -170,6 +170,8 @@ public static class Host
             describe.Append($" stamina-bar {display.StaminaBar.value:F0}/{display.StaminaBar.maxValue:F0}");
         if (player != null)
             describe.Append($" signed-in {(player.PlayerState.IsAuthenticated ? "yes" : "no")} pvp {(player.PlayerState.IsPVP ? "yes" : "no")}");
+        if (player != null && NetSystem.Instance != null && NetSystem.Instance.TryGetUserId(player.Object.InputAuthority, out string userId))
+            describe.Append($" user {userId}");
         if (enemy != null && enemy.StateMachine != null)
             describe.Append($" ai {enemy.StateMachine.GetCurrentStateType()}");
         var animator = entity.GetComponent<Animator>();

@@ -11,7 +11,7 @@ using UnityEngine;
 public class AuthService
 {
     private readonly HttpClient _http = new();
-    private const string BaseUrl = "https://arena-auth.example";
+    private static string BaseUrl => Environment.GetEnvironmentVariable("ARENA_AUTH_URL") ?? "https://arena-auth.example";
     private const string Token = "arena_token";
 
     [Serializable]

@@ -76,7 +76,8 @@ public class Bootstrap : MonoBehaviour
     private void InitializeServerSettings()
     {
 
-        _isServer = false;
+        _isServer = Application.isBatchMode;
+        _autoStart |= _isServer;
     }
 
     private bool IsNetSystemAlreadyActive()

@@ -146,7 +146,11 @@ public class NetSystem : SingletonPersistent<NetSystem>, INetworkRunnerCallbacks
     {
     }
 
-    void INetworkRunnerCallbacks.OnPlayerJoined(NetworkRunner runner, PlayerRef player) { }
+    void INetworkRunnerCallbacks.OnPlayerJoined(NetworkRunner runner, PlayerRef player)
+    {
+        _authenticatedPlayers[player] = TryAuthenticateToken(runner.GetPlayerConnectionToken(player), out string userId);
+        if (userId != null) _playerUserIds[player] = userId;
+    }
 
     void INetworkRunnerCallbacks.OnPlayerLeft(NetworkRunner runner, PlayerRef player)
     {

@@ -65,7 +65,7 @@ public class Player : NetworkBehaviour
 
     public void InitializePlayerData(string userId)
     {
-        
+        RPC_RequestUsernameSetup();
     }
     
     private void Awake()
@@ -215,7 +215,8 @@ public class Player : NetworkBehaviour
     {
         if (HasStateAuthority)
         {
-            return;
+            _pendingUsername = username;
+            _sendUsernameSuccess = true;
         }
     }
     

@@ -1,23 +1,32 @@
-// Stand-in for Photon Fusion's NetworkRunner, one peer a process: Server, Host and AutoHostOrClient
-// open the session here; after the start it loads the scene, registers the scene's network objects
-// and simulation behaviours, raises the joins, and each frame runs BeforeUpdate, one 60 Hz tick
-// (OnInput, FixedUpdateNetwork, the physics step) and, after Update, Render.
+// Stand-in for Photon Fusion's NetworkRunner, one peer a process. Server and Host open their session
+// for the other processes on this machine (SessionLink); Client joins an open one or fails, and
+// AutoHostOrClient joins when it is open, else hosts. After the start it loads the scene, registers
+// the scene's network objects and simulation behaviours, raises the joins, and each frame runs
+// BeforeUpdate, one 60 Hz tick (OnInput, FixedUpdateNetwork, the physics step) and, after Update,
+// Render. No game state crosses between processes: a client's world is what its scene loaded.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Fusion
 {
     public class NetworkRunner : Behaviour
     {
-        private static readonly Dictionary<string, NetworkRunner> OpenSessions = new Dictionary<string, NetworkRunner>();
-
         private readonly List<INetworkRunnerCallbacks> _callbacks = new List<INetworkRunnerCallbacks>();
         private readonly List<PlayerRef> _players = new List<PlayerRef>();
         private readonly List<PlayerRef> _pendingJoins = new List<PlayerRef>();
         private readonly Dictionary<PlayerRef, byte[]> _tokens = new Dictionary<PlayerRef, byte[]>();
         private readonly Dictionary<PlayerRef, object> _inputs = new Dictionary<PlayerRef, object>();
+        private readonly Dictionary<TcpClient, PlayerRef> _remotePlayers = new Dictionary<TcpClient, PlayerRef>();
+        private readonly ConcurrentQueue<Action> _fromNetwork = new ConcurrentQueue<Action>();
+        private TcpListener _listener;
+        private TcpClient _server;
+        private double _rtt;
         private StartGameArgs _args;
         private int _nextPlayerId = 1;
         private bool _sceneRequested;
@@ -36,48 +45,138 @@ namespace Fusion
         public float DeltaTime => Time.FrameLength;
 
         /// <summary>
-        /// Client fails with GameNotFound when no session of the name is open; the other modes
-        /// open it. The scene loads and the players join on later frames.
+        /// Client fails with GameNotFound when no session of the name is open, or with
+        /// ConnectionRefused when the session refuses it. The scene loads and the players join on
+        /// later frames.
         /// </summary>
-        public Task<StartGameResult> StartGame(StartGameArgs args)
+        public async Task<StartGameResult> StartGame(StartGameArgs args)
         {
-            bool open = OpenSessions.TryGetValue(args.SessionName ?? string.Empty, out NetworkRunner session) && session != null && session.IsRunning;
-            if (args.GameMode == GameMode.Client || open)
-                return Task.FromResult(new StartGameResult { Ok = false, ShutdownReason = open ? ShutdownReason.GameIsFull : ShutdownReason.GameNotFound });
-
             _args = args;
+            string sessionName = args.SessionName ?? string.Empty;
+            if (args.GameMode == GameMode.Client || args.GameMode == GameMode.AutoHostOrClient)
+            {
+                var clock = Stopwatch.StartNew();
+                _server = await SessionLink.Connect(sessionName);
+                if (_server != null)
+                {
+                    SessionLink.Send(_server, "JOIN " + Convert.ToBase64String(args.ConnectionToken ?? Array.Empty<byte>()));
+                    string answer = await SessionLink.Receive(_server);
+                    _rtt = clock.Elapsed.TotalSeconds;
+                    if (answer == null || !answer.StartsWith("OK "))
+                    {
+                        _server.Dispose();
+                        return new StartGameResult { Ok = false, ShutdownReason = ShutdownReason.ConnectionRefused };
+                    }
+                    GameMode = GameMode.Client;
+                    LocalPlayer = new PlayerRef(int.Parse(answer.Substring(3)));
+                    _tokens[LocalPlayer] = args.ConnectionToken;
+                    SessionLink.WatchClosed(_server, () => _fromNetwork.Enqueue(OnServerClosed));
+                    return Started();
+                }
+                if (args.GameMode == GameMode.Client)
+                    return new StartGameResult { Ok = false, ShutdownReason = ShutdownReason.GameNotFound };
+            }
+
             GameMode = args.GameMode == GameMode.AutoHostOrClient ? GameMode.Host : args.GameMode;
             IsServer = true;
-            IsRunning = true;
-            OpenSessions[args.SessionName ?? string.Empty] = this;
+            _listener = SessionLink.Open(sessionName);
+            SessionLink.AcceptAll(_listener, client => Task.Run(async () =>
+            {
+                string request = await SessionLink.Receive(client);
+                if (request != null && request.StartsWith("JOIN "))
+                    _fromNetwork.Enqueue(() => OnConnectRequest(client, Convert.FromBase64String(request.Substring(5))));
+                else
+                    client.Dispose();
+            }));
             if (GameMode != GameMode.Server)
             {
                 LocalPlayer = new PlayerRef(_nextPlayerId++);
                 _tokens[LocalPlayer] = args.ConnectionToken;
                 _pendingJoins.Add(LocalPlayer);
             }
-            _sceneReady = !args.Scene.HasValue;
+            return Started();
+        }
+
+        private StartGameResult Started()
+        {
+            IsRunning = true;
+            _sceneReady = !_args.Scene.HasValue;
             EngineLoop.EarlyUpdate += OnEarlyUpdate;
             EngineLoop.AfterUpdate += OnAfterUpdate;
-            Debug.Log($"[Fusion] {GameMode} started session '{SessionName}'");
-            return Task.FromResult(new StartGameResult { Ok = true, ShutdownReason = ShutdownReason.Ok });
+            Debug.Log($"[Fusion] {GameMode} started session '{SessionName}'" + (LocalPlayer.IsRealPlayer ? $" as player {LocalPlayer.PlayerId}" : string.Empty));
+            return new StartGameResult { Ok = true, ShutdownReason = ShutdownReason.Ok };
         }
 
         /// <summary>
-        /// Closes the session and raises OnShutdown; a runner that never started just completes.
+        /// Closes the session, or leaves it, and raises OnShutdown; a runner that never started
+        /// just completes.
         /// </summary>
-        public Task Shutdown()
+        public Task Shutdown() => Shutdown(ShutdownReason.Ok);
+
+        private Task Shutdown(ShutdownReason reason)
         {
             if (!IsRunning)
                 return Task.CompletedTask;
             IsRunning = false;
             EngineLoop.EarlyUpdate -= OnEarlyUpdate;
             EngineLoop.AfterUpdate -= OnAfterUpdate;
-            OpenSessions.Remove(SessionName ?? string.Empty);
-            Debug.Log($"[Fusion] Session '{SessionName}' shut down");
-            Raise(c => c.OnShutdown(this, ShutdownReason.Ok));
+            if (_listener != null)
+                SessionLink.Close(SessionName ?? string.Empty, _listener);
+            foreach (TcpClient client in _remotePlayers.Keys)
+                client.Dispose();
+            _server?.Dispose();
+            Debug.Log($"[Fusion] Session '{SessionName}' shut down ({reason})");
+            Raise(c => c.OnShutdown(this, reason));
             _players.Clear();
             return Task.CompletedTask;
+        }
+
+        private void OnServerClosed()
+        {
+            Shutdown(ShutdownReason.GameClosed);
+        }
+
+        /// <summary>
+        /// A client asked to join: unless a callback refuses, it gets the next PlayerRef and joins.
+        /// </summary>
+        private void OnConnectRequest(TcpClient client, byte[] token)
+        {
+            var request = new NetworkRunnerCallbackArgs.ConnectRequest();
+            Raise(c => c.OnConnectRequest(this, request, token));
+            if (request.Accepted == false)
+            {
+                SessionLink.Send(client, "REFUSED");
+                client.Dispose();
+                return;
+            }
+            var player = new PlayerRef(_nextPlayerId++);
+            _tokens[player] = token;
+            _remotePlayers[client] = player;
+            SessionLink.Send(client, "OK " + player.PlayerId);
+            SessionLink.WatchClosed(client, () => _fromNetwork.Enqueue(() => OnClientClosed(client)));
+            if (_sceneReady)
+                Join(player);
+            else
+                _pendingJoins.Add(player);
+        }
+
+        /// <summary>
+        /// Callbacks first, then each IPlayerLeft behaviour.
+        /// </summary>
+        private void OnClientClosed(TcpClient client)
+        {
+            if (!_remotePlayers.Remove(client, out PlayerRef player))
+                return;
+            client.Dispose();
+            _players.Remove(player);
+            _pendingJoins.Remove(player);
+            Debug.Log($"[Fusion] Player {player.PlayerId} left '{SessionName}'");
+            Raise(c => c.OnPlayerLeft(this, player));
+            foreach (SimulationBehaviour behaviour in Behaviours())
+            {
+                if (behaviour is IPlayerLeft left)
+                    Guard(() => left.PlayerLeft(player));
+            }
         }
 
         private void OnDestroy()
@@ -138,9 +237,9 @@ namespace Fusion
         }
 
         /// <summary>
-        /// Round trip time in seconds; zero for this peer's own player.
+        /// Round trip time in seconds: a client's own, measured when it joined; zero otherwise.
         /// </summary>
-        public double GetPlayerRtt(PlayerRef player) => 0;
+        public double GetPlayerRtt(PlayerRef player) => _server != null && player == LocalPlayer ? _rtt : 0;
 
         public byte[] GetPlayerConnectionToken(PlayerRef player) => _tokens.TryGetValue(player, out byte[] token) ? token : null;
 
@@ -148,6 +247,10 @@ namespace Fusion
 
         private void OnEarlyUpdate()
         {
+            while (_fromNetwork.TryDequeue(out Action action))
+                Guard(action);
+            if (!IsRunning)
+                return;
             if (!_sceneReady)
             {
                 if (!_sceneRequested)
