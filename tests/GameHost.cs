@@ -8,9 +8,15 @@ using UnityEngine;
 /// </summary>
 internal static class GameHost
 {
+    /// <summary>
+    /// Sessions of this test run only, so a game running on the machine is not met.
+    /// </summary>
+    public static readonly string SessionsFolder = Path.Combine(Path.GetTempPath(), "game-tests-sessions-" + Environment.ProcessId);
+
     public static void Start(bool autoStart = false)
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "game-tests-prefs"));
+        Environment.SetEnvironmentVariable("FUSION_SESSIONS_DIR", SessionsFolder);
         Host.Start(autoStart);
         RunUntil(() => Active("FallbackButton") != null || Active("GuestButton") != null || NetSystem.Instance != null);
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
@@ -7,18 +6,7 @@ public class MiniTokenValidatorTests
 {
     internal const string Secret = "c2VjcmV0LWZvci10ZXN0cy1vbmx5LTAxMjM0NTY3ODk=";
 
-    private static string Base64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-
-    /// <summary>
-    /// A token in the validator's form: base64url of "user.timestamp.signature".
-    /// </summary>
-    internal static string MakeToken(string userId, long timestamp, string secret = Secret)
-    {
-        string message = userId + "." + timestamp;
-        using var hmac = new HMACSHA256(Convert.FromBase64String(secret));
-        string signature = Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(message)));
-        return Base64Url(Encoding.UTF8.GetBytes(message + "." + signature));
-    }
+    internal static string MakeToken(string userId, long timestamp, string secret = Secret) => LoginToken.Create(userId, timestamp, secret);
 
     private static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
@@ -49,6 +37,6 @@ public class MiniTokenValidatorTests
     {
         // A dot in the user id makes four parts.
         Assert.False(MiniTokenValidator.Validate(MakeToken("al.ice", Now), Secret, out _));
-        Assert.False(MiniTokenValidator.Validate(Base64Url(Encoding.UTF8.GetBytes("alice.123")), Secret, out _));
+        Assert.False(MiniTokenValidator.Validate(Convert.ToBase64String(Encoding.UTF8.GetBytes("alice.123")), Secret, out _));
     }
 }

@@ -29,7 +29,7 @@ namespace Fusion
         private double _rtt;
         private StartGameArgs _args;
         private int _nextPlayerId = 1;
-        private bool _sceneRequested;
+        private int _sceneFramesLeft = -1;
         private bool _sceneReady;
 
         public delegate void OnBeforeSpawned(NetworkRunner runner, NetworkObject obj);
@@ -253,13 +253,16 @@ namespace Fusion
                 return;
             if (!_sceneReady)
             {
-                if (!_sceneRequested)
+                // The scene loads before the next frame; its objects have had their Start one
+                // frame later, when the load is done.
+                if (_sceneFramesLeft < 0)
                 {
-                    _sceneRequested = true;
+                    _sceneFramesLeft = 3;
                     Raise(c => c.OnSceneLoadStart(this));
                     _args.SceneManager.LoadScene(_args.Scene.Value);
-                    return;
                 }
+                if (--_sceneFramesLeft > 0)
+                    return;
                 RegisterScene();
                 _sceneReady = true;
                 Raise(c => c.OnSceneLoadDone(this));
