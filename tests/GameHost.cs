@@ -11,7 +11,7 @@ internal static class GameHost
     /// <summary>
     /// Sessions of this test run only, so a game running on the machine is not met.
     /// </summary>
-    public static readonly string SessionsFolder = Path.Combine(Path.GetTempPath(), "game-tests-sessions-" + Environment.ProcessId);
+    public static readonly string SessionsFolder = Path.Combine(Path.GetTempPath(), "game-tests-sessions");
 
     public static void Start(bool autoStart = false)
     {

@@ -9,17 +9,10 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>
-        /// The entry program's informational version, without any build metadata.
+        /// The version the build gives every assembly of the program (Directory.Build.props),
+        /// without build metadata.
         /// </summary>
-        public static string version
-        {
-            get
-            {
-                var assembly = Assembly.GetEntryAssembly();
-                string informational = assembly?.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
-                return (informational ?? assembly?.GetName().Version?.ToString() ?? "1.0").Split('+')[0];
-            }
-        }
+        public static string version => typeof(Application).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion.Split('+')[0];
 
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
