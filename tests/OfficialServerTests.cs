@@ -74,7 +74,7 @@ public class OfficialServerTests
     [Fact]
     public void AutoStartJoinsWithTheStoredTokenAndALostServerReturnsToTheStartWhichHostsTheRoom()
     {
-        var server = new ServerProcess(Secret);
+        using var server = new ServerProcess(Secret);
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "game-tests-prefs"));
         PlayerPrefs.SetString("arena_token", LoginToken.Create("dave", DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Secret));
         GameHost.Start(autoStart: true);

@@ -12,6 +12,7 @@ internal sealed class ServerProcess : IDisposable
 {
     private readonly Process _process;
     private readonly List<string> _lines = new List<string>();
+    private bool _stopped;
 
     public ServerProcess(string secret)
     {
@@ -59,8 +60,14 @@ internal sealed class ServerProcess : IDisposable
             return string.Join("\n", _lines.Skip(from));
     }
 
+    /// <summary>
+    /// Stops the server; a second call does nothing.
+    /// </summary>
     public void Dispose()
     {
+        if (_stopped)
+            return;
+        _stopped = true;
         if (!_process.HasExited)
         {
             _process.StandardInput.WriteLine("quit");

@@ -45,10 +45,9 @@ namespace Fusion
     }
 
     /// <summary>
-    /// Who sent an RPC.
+    /// Who sent an RPC; nothing fills it here.
     /// </summary>
     public struct RpcInfo
     {
-        public PlayerRef Source;
     }
 }

@@ -67,7 +67,6 @@ namespace Fusion
 
     public class SessionInfo
     {
-        public string Name { get; internal set; }
     }
 
     public class HostMigrationToken

@@ -1,10 +1,9 @@
 // Stand-in for Photon Fusion's NetworkDictionary: a dictionary kept by the state authority.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Fusion
 {
-    public class NetworkDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
+    public class NetworkDictionary<TKey, TValue>
     {
         private readonly Dictionary<TKey, TValue> _items = new Dictionary<TKey, TValue>();
 
@@ -22,9 +21,5 @@ namespace Fusion
         public TValue Set(TKey key, TValue value) => _items[key] = value;
 
         public bool ContainsKey(TKey key) => _items.ContainsKey(key);
-
-        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => _items.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

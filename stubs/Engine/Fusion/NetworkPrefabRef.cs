@@ -12,7 +12,5 @@ namespace Fusion
         {
             Prefab = prefab;
         }
-
-        public bool IsValid => Prefab != null;
     }
 }

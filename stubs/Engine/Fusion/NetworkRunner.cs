@@ -175,7 +175,7 @@ namespace Fusion
             foreach (SimulationBehaviour behaviour in Behaviours())
             {
                 if (behaviour is IPlayerLeft left)
-                    Guard(() => left.PlayerLeft(player));
+                    EngineLoop.Guard(() => left.PlayerLeft(player));
             }
         }
 
@@ -222,7 +222,7 @@ namespace Fusion
             if (networkObject == null || !networkObject.Spawned)
                 return;
             foreach (NetworkBehaviour behaviour in InHierarchy<NetworkBehaviour>(networkObject.gameObject))
-                Guard(() => behaviour.Despawned(this, false));
+                EngineLoop.Guard(() => behaviour.Despawned(this, false));
             networkObject.Spawned = false;
             foreach (SimulationBehaviour behaviour in InHierarchy<SimulationBehaviour>(networkObject.gameObject))
                 behaviour.Runner = null;
@@ -248,7 +248,7 @@ namespace Fusion
         private void OnEarlyUpdate()
         {
             while (_fromNetwork.TryDequeue(out Action action))
-                Guard(action);
+                EngineLoop.Guard(action);
             if (!IsRunning)
                 return;
             if (!_sceneReady)
@@ -274,7 +274,7 @@ namespace Fusion
             foreach (SimulationBehaviour behaviour in Behaviours())
             {
                 if (behaviour is IBeforeUpdate beforeUpdate)
-                    Guard(beforeUpdate.BeforeUpdate);
+                    EngineLoop.Guard(beforeUpdate.BeforeUpdate);
             }
             Tick = new Tick { Raw = Tick.Raw + 1 };
             if (ProvideInput && LocalPlayer.IsRealPlayer)
@@ -284,7 +284,7 @@ namespace Fusion
                 _inputs[LocalPlayer] = input.Data;
             }
             foreach (SimulationBehaviour behaviour in Behaviours())
-                Guard(behaviour.FixedUpdateNetwork);
+                EngineLoop.Guard(behaviour.FixedUpdateNetwork);
             Physics2D.Simulate(DeltaTime);
         }
 
@@ -293,7 +293,7 @@ namespace Fusion
             if (!_sceneReady)
                 return;
             foreach (SimulationBehaviour behaviour in Behaviours())
-                Guard(behaviour.Render);
+                EngineLoop.Guard(behaviour.Render);
         }
 
         private void RegisterScene()
@@ -327,7 +327,7 @@ namespace Fusion
             foreach (SimulationBehaviour behaviour in Behaviours())
             {
                 if (behaviour is IPlayerJoined joined)
-                    Guard(() => joined.PlayerJoined(player));
+                    EngineLoop.Guard(() => joined.PlayerJoined(player));
             }
         }
 
@@ -343,7 +343,7 @@ namespace Fusion
         private void CallSpawned(NetworkObject networkObject)
         {
             foreach (NetworkBehaviour behaviour in InHierarchy<NetworkBehaviour>(networkObject.gameObject))
-                Guard(behaviour.Spawned);
+                EngineLoop.Guard(behaviour.Spawned);
         }
 
         private List<SimulationBehaviour> Behaviours()
@@ -369,7 +369,7 @@ namespace Fusion
                     targets.Add(callbacks);
             }
             foreach (INetworkRunnerCallbacks target in targets)
-                Guard(() => call(target));
+                EngineLoop.Guard(() => call(target));
         }
 
         private static List<T> InHierarchy<T>(GameObject root)
@@ -383,18 +383,6 @@ namespace Fusion
             foreach (Transform child in root.transform)
                 list.AddRange(InHierarchy<T>(child.gameObject));
             return list;
-        }
-
-        private static void Guard(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception ex)
-            {
-                Debug.LogException(ex);
-            }
         }
     }
 }

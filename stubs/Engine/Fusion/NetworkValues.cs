@@ -34,8 +34,6 @@ namespace Fusion
     {
         private string _value;
 
-        public static int Capacity => TSize.Capacity;
-
         public static implicit operator NetworkString<TSize>(string value) => new NetworkString<TSize>
         {
             _value = value != null && value.Length > TSize.Capacity ? value.Substring(0, TSize.Capacity) : value
@@ -79,17 +77,11 @@ namespace Fusion
         private int _target;
         private bool _running;
 
-        public static TickTimer None => default;
-
-        public bool IsRunning => _running;
-
         public static TickTimer CreateFromSeconds(NetworkRunner runner, float delayInSeconds) => new TickTimer
         {
             _target = runner.Tick + (int)MathF.Ceiling(delayInSeconds / runner.DeltaTime),
             _running = true
         };
-
-        public bool Expired(NetworkRunner runner) => _running && runner.Tick >= _target;
 
         /// <summary>
         /// Seconds left, never below zero; null when the timer is not running.

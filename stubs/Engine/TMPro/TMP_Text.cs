@@ -31,22 +31,21 @@ namespace TMPro
     {
         [SerializeField] private string _text = string.Empty;
 
-        public bool isFocused { get; private set; }
-
         public string text
         {
             get => _text;
             set => _text = value ?? string.Empty;
         }
 
+        /// <summary>
+        /// Focus has nothing to do here: typing goes to the active field.
+        /// </summary>
         public void Select()
         {
-            isFocused = true;
         }
 
         public void ActivateInputField()
         {
-            isFocused = true;
         }
     }
 }

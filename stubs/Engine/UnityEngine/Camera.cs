@@ -8,8 +8,6 @@ namespace UnityEngine
         public const float ScreenHeight = 1080f;
         public const float PixelsPerUnit = 100f;
 
-        public bool orthographic = true;
-
         /// <summary>
         /// The first enabled camera tagged MainCamera.
         /// </summary>

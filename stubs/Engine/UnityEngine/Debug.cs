@@ -5,11 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        /// <summary>
-        /// Every logged line also goes here, so a host or a test can read what was logged.
-        /// </summary>
-        public static event Action<string, string> LogWritten;
-
         public static void Log(object message) => Write("Log", message);
         public static void LogWarning(object message) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
@@ -19,7 +14,6 @@ namespace UnityEngine
         {
             string text = message?.ToString() ?? "null";
             Console.WriteLine($"[{level}] {text}");
-            LogWritten?.Invoke(level, text);
         }
     }
 }

@@ -351,8 +351,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool HasMessage(object target, string message, int argumentCount = 0) => FindMethod(target.GetType(), message, argumentCount) != null;
-
         private static MethodInfo FindMethod(Type type, string name, int argumentCount)
         {
             var key = (type, name + "/" + argumentCount);
@@ -374,7 +372,7 @@ namespace UnityEngine
             return found;
         }
 
-        private static void Guard(Action action)
+        internal static void Guard(Action action)
         {
             try
             {

@@ -8,8 +8,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Behaviour
     {
-        public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class CanvasGroup : Behaviour

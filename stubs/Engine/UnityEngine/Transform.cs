@@ -21,7 +21,6 @@ namespace UnityEngine
         }
 
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => _children.Count;
 
         public Vector3 position
         {
@@ -34,8 +33,6 @@ namespace UnityEngine
             get => _parent == null ? localRotation : _parent.rotation * localRotation;
             set => localRotation = _parent == null ? value : Inverse(_parent.rotation) * value;
         }
-
-        public Transform GetChild(int index) => _children[index];
 
         private Vector3 LossyScale
         {
