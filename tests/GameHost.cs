@@ -13,6 +13,15 @@ internal static class GameHost
     /// </summary>
     public static readonly string SessionsFolder = Path.Combine(Path.GetTempPath(), "game-tests-sessions");
 
+    /// <summary>
+    /// A session that an earlier run left open when its process ended is forgotten.
+    /// </summary>
+    static GameHost()
+    {
+        if (Directory.Exists(SessionsFolder))
+            Directory.Delete(SessionsFolder, true);
+    }
+
     public static void Start(bool autoStart = false)
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "game-tests-prefs"));
@@ -58,7 +67,7 @@ internal static class GameHost
     {
         Start();
         Do("click FallbackButton");
-        Run(0.2f);
+        RunUntil(() => LocalPlayer != null);
         return LocalPlayer;
     }
 
