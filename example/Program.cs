@@ -44,7 +44,15 @@ public static class Program
         {
             if (commands.TryTake(out string command))
             {
-                string output = Host.Execute(command, Paced);
+                string output;
+                try
+                {
+                    output = Host.Execute(command, Paced);
+                }
+                catch (Exception ex) when (ex is FormatException || ex is System.Collections.Generic.KeyNotFoundException || ex is IndexOutOfRangeException)
+                {
+                    output = $"Can't do '{command}': {ex.Message}";
+                }
                 if (output.Length > 0)
                     Console.WriteLine(output);
             }

@@ -49,8 +49,8 @@ namespace UnityEngine.InputSystem
                 return;
             _pressed = true;
             _pressedFrame = Time.frameCount + 1;
-            started?.Invoke(new CallbackContext(this));
-            performed?.Invoke(new CallbackContext(this));
+            Raise(started);
+            Raise(performed);
         }
 
         public void Release()
@@ -63,7 +63,7 @@ namespace UnityEngine.InputSystem
             if (!_pressed)
                 return;
             _pressed = false;
-            canceled?.Invoke(new CallbackContext(this));
+            Raise(canceled);
         }
 
         /// <summary>
@@ -76,12 +76,23 @@ namespace UnityEngine.InputSystem
             if (value == Vector2.zero)
             {
                 if (!wasZero)
-                    canceled?.Invoke(new CallbackContext(this));
+                    Raise(canceled);
                 return;
             }
             if (wasZero)
-                started?.Invoke(new CallbackContext(this));
-            performed?.Invoke(new CallbackContext(this));
+                Raise(started);
+            Raise(performed);
+        }
+
+        /// <summary>
+        /// A listener that throws is logged, as the Input System does, and the others still run.
+        /// </summary>
+        private void Raise(Action<CallbackContext> callbacks)
+        {
+            if (callbacks == null)
+                return;
+            foreach (Action<CallbackContext> callback in callbacks.GetInvocationList())
+                EngineLoop.Guard(() => callback(new CallbackContext(this)));
         }
 
         public readonly struct CallbackContext

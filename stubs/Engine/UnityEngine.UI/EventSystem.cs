@@ -55,14 +55,14 @@ namespace UnityEngine.EventSystems
             var data = new PointerEventData();
             var handlers = new List<Component>(target.Components);
             foreach (Component c in handlers)
-                (c as IPointerEnterHandler)?.OnPointerEnter(data);
+                EngineLoop.Guard(() => (c as IPointerEnterHandler)?.OnPointerEnter(data));
             foreach (Component c in handlers)
-                (c as IPointerDownHandler)?.OnPointerDown(data);
+                EngineLoop.Guard(() => (c as IPointerDownHandler)?.OnPointerDown(data));
             whileDown?.Invoke();
             foreach (Component c in handlers)
-                (c as IPointerUpHandler)?.OnPointerUp(data);
+                EngineLoop.Guard(() => (c as IPointerUpHandler)?.OnPointerUp(data));
             foreach (Component c in handlers)
-                (c as IPointerExitHandler)?.OnPointerExit(data);
+                EngineLoop.Guard(() => (c as IPointerExitHandler)?.OnPointerExit(data));
             if (system != null)
                 system._pointerOver = null;
             if (target.TryGetComponent(out UI.Button button) && button.enabled)
