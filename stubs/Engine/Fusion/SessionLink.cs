@@ -1,6 +1,6 @@
 // Part of the Photon Fusion stand-in: how sessions meet across processes on this machine. An open
 // session listens on a loopback port, written to a file named after the session in the folder that
-// FUSION_SESSIONS_DIR names (default: fusion-sessions in the temp folder). A client sends
+// FUSION_SESSIONS_DIR names (default: the temp folder). A client sends
 // "JOIN <token in base64>" and gets "OK <player id>" or "REFUSED"; closing the connection is leaving.
 using System;
 using System.IO;
@@ -19,11 +19,11 @@ namespace Fusion
             get
             {
                 string folder = Environment.GetEnvironmentVariable("FUSION_SESSIONS_DIR");
-                return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "fusion-sessions") : folder;
+                return string.IsNullOrEmpty(folder) ? Path.GetTempPath() : folder;
             }
         }
 
-        private static string FileOf(string sessionName) => Path.Combine(Folder, Uri.EscapeDataString(sessionName) + ".port");
+        private static string FileOf(string sessionName) => Path.Combine(Folder, "fusion-session-" + Uri.EscapeDataString(sessionName) + ".port");
 
         /// <summary>
         /// Opens the session: listens on a free loopback port and writes it down.

@@ -10,9 +10,12 @@ namespace UnityEngine
         public static void LogError(object message) => Write("Error", message);
         public static void LogException(Exception exception) => Write("Exception", exception);
 
+        /// <summary>
+        /// One line: line breaks in the message become " / ".
+        /// </summary>
         private static void Write(string level, object message)
         {
-            string text = message?.ToString() ?? "null";
+            string text = (message?.ToString() ?? "null").Replace("\r", "").Replace("\n", " / ");
             Console.WriteLine($"[{level}] {text}");
         }
     }
