@@ -16,7 +16,7 @@ public static class Host
 {
     private static Assets _assets;
 
-    public static InputActionAsset InputActions => _assets.InputActions;
+    private static InputActionAsset InputActions => _assets.InputActions;
 
     /// <summary>
     /// Empties the world, builds the assets, registers the scenes and loads Bootstrap.

@@ -82,15 +82,9 @@ namespace Fusion.Sockets
 
     public enum NetConnectFailedReason
     {
-        Timeout,
-        ServerFull,
-        ServerRefused
     }
 
     public enum NetDisconnectReason
     {
-        Unknown,
-        Timeout,
-        Requested
     }
 }

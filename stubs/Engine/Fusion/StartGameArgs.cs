@@ -19,8 +19,6 @@ namespace Fusion
 
     public enum GameMode
     {
-        Single,
-        Shared,
         Server,
         Host,
         Client,
@@ -30,11 +28,8 @@ namespace Fusion
     public enum ShutdownReason
     {
         Ok,
-        Error,
         GameNotFound,
-        GameIsFull,
         ConnectionRefused,
-        GameClosed,
-        DisconnectedByPluginLogic
+        GameClosed
     }
 }
