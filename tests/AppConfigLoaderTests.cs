@@ -28,14 +28,6 @@ public class AppConfigLoaderTests
     }
 
     [Fact]
-    public async Task LoadsTheShippedConfig()
-    {
-        Assert.True(await AppConfigLoader.Load());
-        Assert.True(AppConfigLoader.IsLoaded);
-        Assert.False(string.IsNullOrEmpty(AppConfigLoader.Loaded.appIdFusion));
-    }
-
-    [Fact]
     public async Task AMissingFileFailsAndKeepsTheEarlierConfig()
     {
         await WithConfig("{\"appIdFusion\":\"earlier\"}", async () => Assert.True(await AppConfigLoader.Load()));

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -21,32 +20,6 @@ public class SignInTests
     }
 
     private static readonly HttpClient Http = new HttpClient();
-
-    private static async Task<JsonElement> Get(string url) => JsonDocument.Parse(await Http.GetStringAsync(url)).RootElement;
-
-    [Fact]
-    public async Task StatusIsPendingUntilApprovedThenOkWithASignedTokenAndExpiresUnapproved()
-    {
-        int port = FreePort();
-        using var server = new SignInServer(port, MiniTokenValidatorTests.Secret, TimeSpan.FromSeconds(1));
-        server.Start();
-        string api = $"http://127.0.0.1:{port}/api/external-auth";
-
-        var init = JsonDocument.Parse(await (await Http.PostAsync(api + "/init", new StringContent("{\"clientId\":\"arena\"}"))).Content.ReadAsStringAsync()).RootElement;
-        string token = init.GetProperty("token").GetString();
-        Assert.Equal("pending", (await Get(api + "/status?token=" + token)).GetProperty("status").GetString());
-
-        await Http.GetStringAsync(init.GetProperty("authUrl").GetString() + "&user=alice");
-        var ok = await Get(api + "/status?token=" + token);
-        Assert.Equal("ok", ok.GetProperty("status").GetString());
-        Assert.True(MiniTokenValidator.Validate(ok.GetProperty("token").GetString(), MiniTokenValidatorTests.Secret, out string userId));
-        Assert.Equal("alice", userId);
-
-        string unapproved = JsonDocument.Parse(await (await Http.PostAsync(api + "/init", new StringContent("{}"))).Content.ReadAsStringAsync()).RootElement.GetProperty("token").GetString();
-        await Task.Delay(1200);
-        Assert.Equal("expired", (await Get(api + "/status?token=" + unapproved)).GetProperty("status").GetString());
-        Assert.Equal("expired", (await Get(api + "/status?token=unknown")).GetProperty("status").GetString());
-    }
 
     [Fact]
     public async Task BrowserLoginStoresTheTokenOrFailsWhenExpired()

@@ -70,7 +70,7 @@ namespace Fusion
     {
         internal bool Spawned;
 
-        public NetworkRunner Runner { get; internal set; }
+        internal NetworkRunner Runner { get; set; }
         public PlayerRef InputAuthority { get; internal set; }
 
         public bool IsValid => Spawned && Runner != null && Runner.IsRunning && !IsDestroyed;
@@ -78,7 +78,7 @@ namespace Fusion
         /// <summary>
         /// The server or host has state authority over every object.
         /// </summary>
-        public bool HasStateAuthority => IsValid && Runner.IsServer;
+        internal bool HasStateAuthority => IsValid && Runner.IsServer;
 
         public bool HasInputAuthority => IsValid && InputAuthority.IsRealPlayer && InputAuthority == Runner.LocalPlayer;
     }

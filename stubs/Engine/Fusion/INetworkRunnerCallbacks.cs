@@ -44,16 +44,13 @@ namespace Fusion
     public static class NetworkRunnerCallbackArgs
     {
         /// <summary>
-        /// A client asking to join; the session answers with Accept or Refuse.
+        /// A client asking to join; the session lets every request in.
         /// </summary>
         public class ConnectRequest
         {
-            internal bool? Accepted;
-
-            public NetAddress RemoteAddress { get; internal set; }
-
-            public void Accept() => Accepted = true;
-            public void Refuse() => Accepted = false;
+            public void Accept()
+            {
+            }
         }
     }
 

@@ -36,7 +36,7 @@ namespace Fusion
 
         public bool ProvideInput { get; set; }
         public bool IsRunning { get; private set; }
-        public bool IsServer { get; private set; }
+        internal bool IsServer { get; private set; }
         public GameMode GameMode { get; private set; }
         public string SessionName => _args?.SessionName;
         public PlayerRef LocalPlayer { get; private set; }
@@ -46,7 +46,7 @@ namespace Fusion
 
         /// <summary>
         /// Client fails with GameNotFound when no session of the name is open, or with
-        /// ConnectionRefused when the session refuses it. The scene loads and the players join on
+        /// ConnectionRefused when the session closes before it answers. The scene loads and the players join on
         /// later frames.
         /// </summary>
         public async Task<StartGameResult> StartGame(StartGameArgs args)
@@ -62,7 +62,7 @@ namespace Fusion
                     SessionLink.Send(_server, "JOIN " + Convert.ToBase64String(args.ConnectionToken ?? Array.Empty<byte>()));
                     string answer = await SessionLink.Receive(_server);
                     _rtt = clock.Elapsed.TotalSeconds;
-                    if (answer == null || !answer.StartsWith("OK "))
+                    if (answer == null)
                     {
                         _server.Dispose();
                         return new StartGameResult { Ok = false, ShutdownReason = ShutdownReason.ConnectionRefused };
@@ -137,18 +137,12 @@ namespace Fusion
         }
 
         /// <summary>
-        /// A client asked to join: unless a callback refuses, it gets the next PlayerRef and joins.
+        /// A client asked to join: it gets the next PlayerRef and joins.
         /// </summary>
         private void OnConnectRequest(TcpClient client, byte[] token)
         {
             var request = new NetworkRunnerCallbackArgs.ConnectRequest();
             Raise(c => c.OnConnectRequest(this, request, token));
-            if (request.Accepted == false)
-            {
-                SessionLink.Send(client, "REFUSED");
-                client.Dispose();
-                return;
-            }
             var player = new PlayerRef(_nextPlayerId++);
             _tokens[player] = token;
             _remotePlayers[client] = player;

@@ -63,7 +63,7 @@ namespace Fusion
     /// </summary>
     public struct Tick
     {
-        public int Raw;
+        internal int Raw;
 
         public static implicit operator int(Tick tick) => tick.Raw;
         public override string ToString() => Raw.ToString();

@@ -13,9 +13,9 @@ namespace Fusion
             PlayerId = playerId;
         }
 
-        public static PlayerRef None => default;
+        internal static PlayerRef None => default;
 
-        public bool IsRealPlayer => PlayerId > 0;
+        internal bool IsRealPlayer => PlayerId > 0;
 
         public static bool operator ==(PlayerRef a, PlayerRef b) => a.PlayerId == b.PlayerId;
         public static bool operator !=(PlayerRef a, PlayerRef b) => a.PlayerId != b.PlayerId;

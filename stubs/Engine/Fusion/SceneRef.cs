@@ -6,7 +6,7 @@ namespace Fusion
 {
     public struct SceneRef
     {
-        public int Index;
+        internal int Index;
 
         public static SceneRef FromIndex(int index) => new SceneRef { Index = index };
     }

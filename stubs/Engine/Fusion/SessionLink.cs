@@ -1,7 +1,7 @@
 // Part of the Photon Fusion stand-in: how sessions meet across processes on this machine. An open
 // session listens on a loopback port, written to a file named after the session in the folder that
 // FUSION_SESSIONS_DIR names (default: the temp folder). A client sends
-// "JOIN <token in base64>" and gets "OK <player id>" or "REFUSED"; closing the connection is leaving.
+// "JOIN <token in base64>" and gets "OK <player id>"; closing the connection is leaving.
 using System;
 using System.IO;
 using System.Net;

@@ -12,7 +12,7 @@ namespace UnityEngine.InputSystem
         private bool _pressed;
         private int _pressedFrame = -1;
 
-        public string name { get; }
+        internal string name { get; }
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -92,17 +92,11 @@ namespace UnityEngine.InputSystem
             if (callbacks == null)
                 return;
             foreach (Action<CallbackContext> callback in callbacks.GetInvocationList())
-                EngineLoop.Guard(() => callback(new CallbackContext(this)));
+                EngineLoop.Guard(() => callback(new CallbackContext()));
         }
 
         public readonly struct CallbackContext
         {
-            public InputAction action { get; }
-
-            public CallbackContext(InputAction action)
-            {
-                this.action = action;
-            }
         }
     }
 }

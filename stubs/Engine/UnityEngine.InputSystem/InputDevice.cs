@@ -11,7 +11,7 @@ namespace UnityEngine.InputSystem
         public static Mouse current { get; } = new Mouse();
     }
 
-    public class Keyboard : InputDevice
+    internal class Keyboard : InputDevice
     {
         public static Keyboard current { get; } = new Keyboard();
     }

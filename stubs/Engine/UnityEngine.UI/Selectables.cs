@@ -35,16 +35,15 @@ namespace UnityEngine.UI
     public class Slider : Behaviour
     {
         [SerializeField] private float _value;
-        public float minValue;
         public float maxValue = 1f;
 
         /// <summary>
-        /// Clamped into minValue..maxValue.
+        /// Clamped into 0..maxValue.
         /// </summary>
         public float value
         {
             get => _value;
-            set => _value = Mathf.Clamp(value, minValue, maxValue);
+            set => _value = Mathf.Clamp(value, 0f, maxValue);
         }
     }
 

@@ -44,7 +44,6 @@ namespace UnityEngine.Events
         private List<Action<T0>> _listeners = new List<Action<T0>>();
 
         public void AddListener(Action<T0> call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke(T0 arg)
         {

@@ -22,6 +22,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 }

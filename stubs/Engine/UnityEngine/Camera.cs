@@ -6,7 +6,7 @@ namespace UnityEngine
     {
         public const float ScreenWidth = 1920f;
         public const float ScreenHeight = 1080f;
-        public const float PixelsPerUnit = 100f;
+        private const float PixelsPerUnit = 100f;
 
         /// <summary>
         /// The first enabled camera tagged MainCamera.

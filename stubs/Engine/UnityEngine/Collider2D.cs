@@ -1,18 +1,17 @@
-// Stand-ins for Unity's 2D colliders: a box or a circle around the object's position, with an
-// offset, that can be a trigger.
+// Stand-ins for Unity's 2D colliders: a box or a circle around the object's position that can be a
+// trigger.
 namespace UnityEngine
 {
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
         /// <summary>
         /// The Rigidbody2D on this object or the nearest parent.
         /// </summary>
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        internal Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        internal Vector2 Center => (Vector2)transform.position + offset;
+        internal Vector2 Center => transform.position;
 
         internal abstract Vector2 HalfExtents { get; }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Color: an RGBA value.
+// Stand-in for Unity's UnityEngine.Color: the text screen shows no colours, so a colour keeps none of
+// its channels.
 using System;
 
 namespace UnityEngine
@@ -6,17 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
-        public float a;
-
         public Color(float r, float g, float b, float a = 1f)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
         }
 
         public static Color white => new Color(1f, 1f, 1f);

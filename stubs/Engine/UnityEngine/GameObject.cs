@@ -37,7 +37,7 @@ namespace UnityEngine
 
         internal bool IsPrefab => transform.root.gameObject._isPrefabAsset;
 
-        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -92,7 +92,7 @@ namespace UnityEngine
             return component != null;
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (Transform current = transform; current != null; current = current.parent)
             {
@@ -106,7 +106,7 @@ namespace UnityEngine
         /// <summary>
         /// Depth first from this object, skipping inactive children.
         /// </summary>
-        public T GetComponentInChildren<T>()
+        internal T GetComponentInChildren<T>()
         {
             T found = GetComponent<T>();
             if (found != null)

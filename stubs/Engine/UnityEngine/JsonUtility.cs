@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.JsonUtility: public fields read and written by name.
+// Stand-in for Unity's UnityEngine.JsonUtility: public fields read by name.
 using System.Text.Json;
 
 namespace UnityEngine
@@ -8,7 +8,5 @@ namespace UnityEngine
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
 
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
-
-        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Options);
     }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
         /// <summary>
         /// One physics step: moves every body, then sends the triggers of new overlaps.
         /// </summary>
-        public static void Simulate(float step)
+        internal static void Simulate(float step)
         {
             foreach (Rigidbody2D body in Object.FindObjectsByType<Rigidbody2D>(FindObjectsSortMode.None))
             {

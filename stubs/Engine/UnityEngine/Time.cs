@@ -3,11 +3,11 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public const float FrameLength = 1f / 60f;
+        internal const float FrameLength = 1f / 60f;
 
         public static float deltaTime => FrameLength;
         public static float unscaledDeltaTime => FrameLength;
-        public static float time { get; internal set; }
+        internal static float time { get; set; }
         public static int frameCount { get; internal set; }
     }
 }

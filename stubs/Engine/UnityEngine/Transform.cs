@@ -20,7 +20,7 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => _parent == null ? this : _parent.root;
+        internal Transform root => _parent == null ? this : _parent.root;
 
         public Vector3 position
         {
@@ -44,13 +44,13 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        private Vector3 TransformPoint(Vector3 point)
         {
             Vector3 scale = LossyScale;
             return position + rotation * new Vector3(point.x * scale.x, point.y * scale.y, point.z * scale.z);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        private Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 local = Inverse(rotation) * (point - position);
             Vector3 scale = LossyScale;
