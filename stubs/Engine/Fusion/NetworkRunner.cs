@@ -46,8 +46,8 @@ namespace Fusion
 
         /// <summary>
         /// Client fails with GameNotFound when no session of the name is open, or with
-        /// ConnectionRefused when the session closes before it answers. The scene loads and the players join on
-        /// later frames.
+        /// ConnectionRefused when the session closes before it answers. The scene loads and the
+        /// players join on later frames.
         /// </summary>
         public async Task<StartGameResult> StartGame(StartGameArgs args)
         {
