@@ -156,7 +156,7 @@ public class Bootstrap : MonoBehaviour
         _hostBtn.onClick.RemoveAllListeners();
 
         // The click handler returns at the first await, so the button hiding below runs before
-        // login or connection finishes.
+        // login or connection finishes; a failed one shows the buttons again.
         _loginBtn.onClick.AddListener(async () => await ConnectToOfficialServer(true));
         _loginBtn.onClick.AddListener(() => _loginButton.SetActive(false));
         _loginBtn.onClick.AddListener(() => _guestButton.SetActive(false));
@@ -196,6 +196,7 @@ public class Bootstrap : MonoBehaviour
             {
                 SetStatus("Login failed.");
                 Debug.LogError(ex);
+                ActivateButtons(IsServerAvailable);
                 return;
             }
         }
@@ -210,7 +211,10 @@ public class Bootstrap : MonoBehaviour
         {
             SetStatus("Connecting to official server...");
             if (!await TryStartRunner(GameMode.Client, GetSessionName(GameMode.Client), token))
+            {
                 SetStatus("Failed to connect to official server.");
+                ActivateButtons(IsServerAvailable);
+            }
         }
         finally
         {
@@ -228,7 +232,10 @@ public class Bootstrap : MonoBehaviour
         {
             SetStatus("Connecting in fallback mode...");
             if (!await TryStartRunner(GameMode.AutoHostOrClient, GetSessionName(GameMode.AutoHostOrClient), null))
+            {
                 SetStatus("Failed to connect in fallback mode.");
+                ActivateButtons(IsServerAvailable);
+            }
         }
         finally
         {

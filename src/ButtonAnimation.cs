@@ -122,6 +122,8 @@ public class ButtonAnimation : MonoBehaviour, IPointerEnterHandler, IPointerExit
             if (canvasGroup.alpha >= 1f)
                 isFadingIn = false;
         }
+        else
+            isFadingIn = false;
     }
 
     public void FadeOut(float fadeDuration = 1f)
@@ -145,5 +147,7 @@ public class ButtonAnimation : MonoBehaviour, IPointerEnterHandler, IPointerExit
             if (canvasGroup.alpha <= 0f)
                 isFadingOut = false;
         }
+        else
+            isFadingOut = false;
     }
 }

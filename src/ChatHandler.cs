@@ -81,18 +81,21 @@ public class ChatHandler : SingletonNetwork<ChatHandler>
         if (string.IsNullOrWhiteSpace(msg))
             return;
 
-        var username = NetPlayers.Instance.GetPlayerUsername();
         msg = msg.Length > MaxMessageLength ? msg.Substring(0, MaxMessageLength) : msg;
 
-        RPC_SendChatMessage(username, msg);
+        RPC_SendChatMessage(msg);
     }
 
     [Rpc(RpcSources.All, RpcTargets.StateAuthority)]
-    private void RPC_SendChatMessage(string username, string message)
+    private void RPC_SendChatMessage(string message, RpcInfo info = default)
     {
         message = message.Trim();
         if (string.IsNullOrWhiteSpace(message))
             return;
+
+        // The name is the sender's own player's, looked up here and not taken from the sender.
+        Player sender = NetPlayers.Instance.GetPlayerEntity(info.Source);
+        string username = sender != null ? sender.PlayerData.Username.ToString() : "Unknown";
 
         message = message.Length > MaxMessageLength ? message.Substring(0, MaxMessageLength) : message;
         string formattedMessage = $"[{username}]:  {message}";

@@ -30,7 +30,7 @@ public class DebugPing : MonoBehaviour
 
     void Update()
     {
-        if (localPlayer == null) return;
+        if (localPlayer == PlayerRef.None) return;
 
         timer += Time.unscaledDeltaTime;
 

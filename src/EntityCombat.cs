@@ -26,10 +26,12 @@ public class EntityCombat : MonoBehaviour
 
     /// <summary>
     /// An attack needs a non-zero look direction, because the weapon swings along it; one already
-    /// in progress or a knockback also blocks it.
+    /// in progress, a knockback or dying also blocks it.
     /// </summary>
     public bool CanAttack()
     {
+        if (_entity.NetworkedState.isDying) return false;
+
         if (_entity.NetworkedState.isAttacking) return false;
 
         if (_entity.NetworkedState.lookDirection == Vector2.zero) return false; // No direction

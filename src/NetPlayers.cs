@@ -2,12 +2,13 @@ using Fusion;
 using UnityEngine;
 
 /// <summary>
-/// Host-side registry of spawned player objects, synced to all peers for at most 20 players.
+/// Host-side registry of spawned player objects, synced to all peers for as many players as
+/// NetSystem lets join (100).
 /// </summary>
 public class NetPlayers : SingletonNetwork<NetPlayers>, IPlayerJoined, IPlayerLeft
 {
     [SerializeField] private NetworkPrefabRef _playerPrefab;
-    [Networked, Capacity(20)]
+    [Networked, Capacity(100)]
     public NetworkDictionary<PlayerRef, Player> Players { get; } = new NetworkDictionary<PlayerRef, Player>();
 
     public void PlayerJoined(PlayerRef player)

@@ -81,6 +81,9 @@ public class CombatTests
         entity.TakeDamage(1000f, false);
         GameHost.Run(0.1f);
         Assert.True(entity.NetworkedState.isDying);
+        entity.SetLookDirection(new Vector2(1f, 0f));
+        entity.Attack();
+        Assert.False(entity.NetworkedState.isAttacking, "a dying entity cannot attack");
         Assert.Equal("3", entity.GetComponentInChildren<EntityDisplay>().DeathTimerText.text);
         WeaponOnGround dropped = Scene.Find<WeaponOnGround>();
         Assert.Equal(enemy.WeaponID, dropped.NetworkedWeaponPrefabId);

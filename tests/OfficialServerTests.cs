@@ -46,14 +46,20 @@ public class OfficialServerTests
         using var server = new ServerProcess(Secret);
         int port = SignInTests.FreePort();
         using var signIn = new SignInServer(port, Secret, TimeSpan.FromMinutes(1));
-        signIn.Start();
         Environment.SetEnvironmentVariable("ARENA_AUTH_URL", $"http://127.0.0.1:{port}");
         TextWriter console = Console.Out;
         var printed = new StringWriter();
         Console.SetOut(TextWriter.Synchronized(printed));
         try
         {
+            // A login that fails, here with the sign-in service not yet up, offers the buttons again.
             GameHost.Start();
+            GameHost.Do("click LoginButton");
+            GameHost.RunUntil(() => GameHost.Active("LoginButton") != null);
+            Assert.Equal("Login failed.", GameHost.Active("StatusText").GetComponent<TextMeshProUGUI>().text);
+            Assert.NotNull(GameHost.Active("GuestButton"));
+
+            signIn.Start();
             GameHost.Do("click LoginButton");
             GameHost.RunUntil(() => printed.ToString().Contains("/login?token="));
             string url = printed.ToString().Split("Open in a browser: ")[1].Split('\n')[0].Trim();

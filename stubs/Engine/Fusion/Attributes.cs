@@ -1,6 +1,7 @@
 // Stand-ins for Photon Fusion's attributes. Nothing weaves them here: a [Networked] property is a
 // plain property and an [Rpc] method runs its body at once where it is called.
 using System;
+using System.Linq;
 
 namespace Fusion
 {
@@ -45,9 +46,12 @@ namespace Fusion
     }
 
     /// <summary>
-    /// Who sent an RPC; nothing fills it here.
+    /// Who sent an RPC. An RPC runs where it is called here, so its source is the local player of
+    /// this process's running runner.
     /// </summary>
     public struct RpcInfo
     {
+        public PlayerRef Source => UnityEngine.Object.FindObjectsByType<NetworkRunner>(UnityEngine.FindObjectsSortMode.None)
+            .FirstOrDefault(runner => runner.IsRunning)?.LocalPlayer ?? PlayerRef.None;
     }
 }

@@ -13,7 +13,7 @@ namespace Fusion
             PlayerId = playerId;
         }
 
-        internal static PlayerRef None => default;
+        public static PlayerRef None => default;
 
         internal bool IsRealPlayer => PlayerId > 0;
 
