@@ -12,7 +12,7 @@ public class AuthService
 {
     private readonly HttpClient _http = new();
     private static string BaseUrl => Environment.GetEnvironmentVariable("ARENA_AUTH_URL") ?? "https://arena-auth.example";
-    private const string Token = "arena_token";
+    private const string TokenKey = "arena_token";
 
     [Serializable]
     public class InitResponse
@@ -30,17 +30,17 @@ public class AuthService
 
     public bool HasToken()
     {
-        return PlayerPrefs.HasKey(Token);
+        return PlayerPrefs.HasKey(TokenKey);
     }
 
     public string GetToken()
     {
-        return PlayerPrefs.GetString(Token, "");
+        return PlayerPrefs.GetString(TokenKey, "");
     }
 
     public void ClearToken()
     {
-        PlayerPrefs.DeleteKey(Token);
+        PlayerPrefs.DeleteKey(TokenKey);
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class AuthService
             {
                 // Stored only on "ok", so a failed or expired login leaves any earlier token in
                 // place.
-                PlayerPrefs.SetString(Token, status.token);
+                PlayerPrefs.SetString(TokenKey, status.token);
                 PlayerPrefs.Save();
                 return status.token;
             }

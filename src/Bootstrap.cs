@@ -25,7 +25,7 @@ public class Bootstrap : MonoBehaviour
     [Header("Settings")]
     [SerializeField] private bool _autoStart = false;
 
-    private string _sessionPrefix;
+    private string _sessionVersion;
     private bool _isServer = false;
     private bool _isConnecting = false;
 
@@ -59,7 +59,7 @@ public class Bootstrap : MonoBehaviour
 
         // Sessions are keyed by application version, so builds with different versions never meet
         // in one session.
-        _sessionPrefix = Application.version;
+        _sessionVersion = Application.version;
 
         SetStatus("Initializing system...");
         await CleanupExistingSystem();
@@ -304,7 +304,7 @@ public class Bootstrap : MonoBehaviour
         string prefix = mode == GameMode.Server || mode == GameMode.Client
             ? SESSION_PREFIX_SERVER
             : SESSION_PREFIX_ROOM;
-        return $"{prefix}-{_sessionPrefix}";
+        return $"{prefix}-{_sessionVersion}";
     }
 
     private async Task<bool> TryStartRunner(GameMode mode, string sessionName, string token)

@@ -207,26 +207,26 @@ public class Enemy : NetworkBehaviour
         List<Player> playersToRemove = new List<Player>();
         
         // Iterates over a copy because entries are changed inside the loop.
-        foreach (var kvp in new List<Player>(_provokedPlayers.Keys))
+        foreach (var player in new List<Player>(_provokedPlayers.Keys))
         {
             // The engaged player never counts down, so they are not forgotten in mid fight.
-            if (kvp == _currentlyEngagedPlayer) continue;
+            if (player == _currentlyEngagedPlayer) continue;
             
-            if (kvp == null || kvp.Object == null || !kvp.Object.IsValid)
+            if (player == null || player.Object == null || !player.Object.IsValid)
             {
-                playersToRemove.Add(kvp);
+                playersToRemove.Add(player);
                 continue;
             }
             
             // Uses frame time because this runs from Update, not the network tick.
-            float newTime = _provokedPlayers[kvp] - Time.deltaTime;
+            float newTime = _provokedPlayers[player] - Time.deltaTime;
             if (newTime <= 0)
             {
-                playersToRemove.Add(kvp);
+                playersToRemove.Add(player);
             }
             else
             {
-                _provokedPlayers[kvp] = newTime;
+                _provokedPlayers[player] = newTime;
             }
         }
         
