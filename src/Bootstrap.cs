@@ -82,8 +82,7 @@ public class Bootstrap : MonoBehaviour
 
     private bool IsNetSystemAlreadyActive()
     {
-        var existingSystems = FindObjectsByType<NetSystem>(FindObjectsSortMode.None);
-        return existingSystems.Length > 0;
+        return FindObjectsByType<NetSystem>(FindObjectsSortMode.None).Length > 0;
     }
 
     /// <summary>
@@ -118,8 +117,7 @@ public class Bootstrap : MonoBehaviour
             await tempRunner.Shutdown();
 
             Debug.Log($"Server availability check: {IsServerAvailable}");
-            string statusMessage = IsServerAvailable ? "Server available!" : "Server unavailable.\nJoin self-hosted room.";
-            SetStatus(statusMessage);
+            SetStatus(IsServerAvailable ? "Server available!" : "Server unavailable.\nJoin self-hosted room.");
             ActivateButtons(IsServerAvailable);
             return IsServerAvailable;
         }

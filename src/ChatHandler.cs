@@ -18,7 +18,7 @@ public class ChatHandler : SingletonNetwork<ChatHandler>
 
     public void ToggleChatInput()
     {
-        if (Object == null || Object == null || !Object.IsValid)
+        if (Object == null || !Object.IsValid)
             return;
 
         if (!NetPlayers.Instance.IsLocalPlayerAuthenticated())

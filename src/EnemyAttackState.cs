@@ -41,7 +41,7 @@ public class EnemyAttackState : EnemyStateBase
         // target.
         if (!_entity.NetworkedState.isAttacking)
         {
-            Vector2 directionToTarget = (Vector2)(_targetPlayer.transform.position - _enemy.transform.position).normalized;
+            Vector2 directionToTarget = (_targetPlayer.transform.position - _enemy.transform.position).normalized;
             _entity.SetLookDirection(directionToTarget);
             _entity.Attack();
         }
@@ -52,7 +52,7 @@ public class EnemyAttackState : EnemyStateBase
         // This is null if no player was found on Enter and Update has not yet left the state.
         if (_targetPlayer == null) return;
 
-        Vector2 directionToTarget = (Vector2)(_targetPlayer.transform.position - _enemy.transform.position).normalized;
+        Vector2 directionToTarget = (_targetPlayer.transform.position - _enemy.transform.position).normalized;
         _entity.SetLookDirection(directionToTarget);
 
         float distance = Vector2.Distance(_enemy.transform.position, _targetPlayer.transform.position);

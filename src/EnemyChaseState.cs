@@ -49,7 +49,7 @@ public class EnemyChaseState : EnemyStateBase
         // This is null if Enter found no player, until Update moves to Idle.
         if (_targetPlayer == null) return;
 
-        Vector2 directionToTarget = (Vector2)(_targetPlayer.transform.position - _enemy.transform.position).normalized;
+        Vector2 directionToTarget = (_targetPlayer.transform.position - _enemy.transform.position).normalized;
         _entity.SetMovementDirection(directionToTarget);
         _entity.SetLookDirection(directionToTarget);
         _entity.Move(directionToTarget);

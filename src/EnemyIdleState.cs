@@ -40,7 +40,7 @@ public class EnemyIdleState : EnemyStateBase
         Player nearestPlayer = _enemy.FindNearestTargetablePlayer();
         if (nearestPlayer != null && Vector2.Distance(_enemy.transform.position, nearestPlayer.transform.position) <= _enemy.DetectionRange)
         {
-            Vector2 directionToPlayer = (Vector2)(nearestPlayer.transform.position - _enemy.transform.position).normalized;
+            Vector2 directionToPlayer = (nearestPlayer.transform.position - _enemy.transform.position).normalized;
             _entity.SetLookDirection(directionToPlayer);
         }
     }

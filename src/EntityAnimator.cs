@@ -27,13 +27,11 @@ public class EntityAnimator : MonoBehaviour
     {
         var moveDir = GetMovementOrDashDirection();
         
-        float directionX = moveDir.x;
-        
-        if (directionX > 0)
+        if (moveDir.x > 0)
         {
             SetFootRotation(Quaternion.identity);
         }
-        else if (directionX < 0)
+        else if (moveDir.x < 0)
         {
             SetFootRotation(Quaternion.Euler(0, 180, 0));
         }

@@ -77,8 +77,7 @@ public class NetInputManager : SingletonSimulation<NetInputManager>, IBeforeUpda
         if (_inputActions["DashToLookDirection"].WasPressedThisFrame())
             buttons.Set(InputButton.DashToLookDirection, true);
 
-        bool attackPressed = _inputActions["Attack"].WasPressedThisFrame();
-        if (attackPressed)
+        if (_inputActions["Attack"].WasPressedThisFrame())
         {
             // Block attacking when pointing at UI with the mouse.
             if (!IsAttackBlockedByUI())
@@ -98,8 +97,7 @@ public class NetInputManager : SingletonSimulation<NetInputManager>, IBeforeUpda
 
     private bool IsAttackBlockedByUI()
     {
-        var attackAction = _inputActions["Attack"];
-        var activeControl = attackAction.activeControl;
+        var activeControl = _inputActions["Attack"].activeControl;
 
         // If the attack is triggered from a mouse, block when pointing over UI.
         if (activeControl?.device is Mouse)

@@ -103,8 +103,7 @@ public class NetPlayers : SingletonNetwork<NetPlayers>, IPlayerJoined, IPlayerLe
         PlayerRef localPlayer = Runner.LocalPlayer;
         if (Players.TryGet(localPlayer, out Player playerEntity))
         {
-            var playerData = playerEntity.PlayerData;
-            return playerData.Username.ToString();
+            return playerEntity.PlayerData.Username.ToString();
         }
         return "Unknown";
     }

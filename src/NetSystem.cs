@@ -164,9 +164,7 @@ public class NetSystem : SingletonPersistent<NetSystem>, INetworkRunnerCallbacks
     {
         if (AlertManager.Instance != null && GameManager.Instance != null)
         {
-            string alertMessage = "Connection lost.";
-
-            AlertManager.Instance.CreateAlert(AlertType.Warning, alertMessage, () => {
+            AlertManager.Instance.CreateAlert(AlertType.Warning, "Connection lost.", () => {
                 GameManager.Instance.Exit();
             });
         }
