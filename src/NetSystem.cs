@@ -47,7 +47,7 @@ public class NetSystem : SingletonPersistent<NetSystem>, INetworkRunnerCallbacks
             GameMode = mode,
             SessionName = sessionName,
             SceneManager = sceneManager,
-            Scene = SceneRef.FromIndex(1),
+            Scene = SceneRef.FromIndex((int)SceneName.Game),
             PlayerCount = _maxPlayers
         };
 
